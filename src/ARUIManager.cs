@@ -181,8 +181,19 @@ public class ARUIManager : MonoBehaviour
         byte[] bytes = screenshot.EncodeToJPG();
         screenshot.Compress(true);
         screenshot.Apply();
+        Destroy(screenshot);
         OnPostTakePhotoToRender();
-        string filePath = SaveImageToStorage(bytes);
+        string filePath;
+        try
+        {
+            filePath = SaveImageToStorage(bytes);
+        }
+        catch
+        {
+            // Cleared here too, or a failed write would block every later photo.
+            mCaptureScreenshot = null;
+            throw;
+        }
         // A short delay before the gallery notice, after the file is written.
         yield return new WaitForSeconds(0.1f);
         OnPostPhoto(filePath);

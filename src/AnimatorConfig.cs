@@ -93,7 +93,7 @@ public class AnimatorConfig : MonoBehaviour
         if (!isInitLanguage)
         {
             isInitLanguage = true;
-            if (Application.systemLanguage == SystemLanguage.Chinese)
+            if (Application.systemLanguage == SystemLanguage.Chinese || Application.systemLanguage == SystemLanguage.ChineseSimplified || Application.systemLanguage == SystemLanguage.ChineseTraditional)
             {
                 mLanguageType = "zh";
             }

@@ -12,7 +12,7 @@ public class CameraPreCull : MonoBehaviour
         // The front camera image is mirrored, so backface culling is flipped to keep faces drawn.
         if (camera.CameraDeviceType == CameraDevice.Device.Front)
         {
-            GL.SetRevertBackfacing(false);
+            GL.SetRevertBackfacing(true);
         }
     }
 }

@@ -101,7 +101,7 @@ public class JobTests
         Assert.Null(GL.revertBackfacing);
         Run("click MainPanel/Point2/ButtonReversal");
         Assert.Equal(CameraDevice.Device.Front, camera.CameraDeviceType);
-        Assert.False(GL.revertBackfacing);
+        Assert.True(GL.revertBackfacing);
         Run("click MainPanel/Point2/ButtonReversal");
         Assert.Equal(CameraDevice.Device.Back, camera.CameraDeviceType);
     }
@@ -256,7 +256,11 @@ public class JobTests
     [Fact]
     public void ConfigPicksChineseTextsForChineseSystem()
     {
-        Application.systemLanguage = SystemLanguage.Chinese;
-        Assert.Equal("重新扫描", ARLanguage.register3_button_text);
+        foreach (SystemLanguage language in new[] { SystemLanguage.Chinese, SystemLanguage.ChineseSimplified, SystemLanguage.ChineseTraditional })
+        {
+            Host.Start();
+            Application.systemLanguage = language;
+            Assert.Equal("重新扫描", ARLanguage.register3_button_text);
+        }
     }
 }
