@@ -33,7 +33,7 @@ public class DragScript : MonoBehaviour
             }
             if (misPickUp && info.touchState == TouchPhase.Ended)
             {
-                SetPosition2D(new Vector3(0, 0, 0));
+                SetPosition2D(Vector3.zero);
                 misPickUp = false;
             }
         }
